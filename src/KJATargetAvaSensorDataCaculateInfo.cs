@@ -37,7 +37,7 @@ namespace IXVOTEC.MSRP.KJACommon
         }
 
         /// <summary>
-        /// Runs for every flushed window through the shared static event.
+        /// Runs for every window this instance flushes, through its own event.
         /// </summary>
         public override void FunTargetCaculate(SortedList DataCol)
         {

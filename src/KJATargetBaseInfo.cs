@@ -13,11 +13,10 @@ namespace IXVOTEC.MSRP.KJACommon
         #region Defind Event For Data Access
 
         /// <summary>
-        /// The event is static, so every instance's constructor adds its own handler and one window
-        /// flush raises the averaging handler of every live instance, not only the one that filled
-        /// the window.
+        /// Each instance's constructor adds its own handler, so a window flush raises the averaging
+        /// handler of the instance that filled the window.
         /// </summary>
-        protected static event KJAEVENTTargetCaculate m_KJADataCaculateEvent;
+        protected event KJAEVENTTargetCaculate m_KJADataCaculateEvent;
 
         #endregion
 
