@@ -500,7 +500,7 @@ namespace IXVOTEC.MSRP.KJACommon
                         // that row is skipped.
                         tempObj.RealDataValue = (float)((double)KJRealDataRow["DataValue"]);
                         // Colour is true only when the cell reads 1.
-                        tempObj.ColorValue = KJRealDataRow["Color"].ToString() == "1" ? (bool)KJRealDataRow["Color"] : false;
+                        tempObj.ColorValue = KJRealDataRow["Color"].ToString() == "1";
                         tempObj.PrepValue = 1;
                         tempObj.FlagValue = true;
                         if (pSensorUnitList.ContainsKey(strTempSensorCode))
