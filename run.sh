@@ -1,6 +1,8 @@
 #!/usr/bin/env bash
 # bash run.sh test: builds the solution, starts the SQL Server stand-in (stubs/SqlServer) with the
 # schema on 127.0.0.1:14331, runs the tests and stops the stand-in.
+# bash run.sh example: starts the stand-in with the schema and the example's rows on
+# 127.0.0.1:14332, runs the example (examples/KJAHubExample, built) and stops the stand-in.
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -26,8 +28,12 @@ case "${1:-}" in
     start_stand_in 14331 sql/schema.sql
     dotnet test KJACommon.slnx --no-build
     ;;
+  example)
+    start_stand_in 14332 sql/schema.sql examples/KJAHubExample/rows.sql
+    mono examples/KJAHubExample/bin/Debug/net48/KJAHubExample.exe M001 G01
+    ;;
   *)
-    echo "usage: bash run.sh test" >&2
+    echo "usage: bash run.sh test|example" >&2
     exit 2
     ;;
 esac

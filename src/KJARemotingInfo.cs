@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Runtime.Remoting.Lifetime;
 using System.Data.SqlClient;
 using System.Windows.Forms;
@@ -7,8 +8,8 @@ using IXVOTEC.MSRP.KJASystemInfo;
 namespace IXVOTEC.MSRP.KJACommon
 {
     /// <summary>
-    /// Keeps the connection info it is given; ports, protocol and object name are never set here,
-    /// so they keep their default values.
+    /// Keeps the connection info it is given; ports, protocol and object name come from the
+    /// appSettings of the application's configuration file.
     /// </summary>
     [Serializable]
     public class KJARemotingInfo
@@ -58,12 +59,17 @@ namespace IXVOTEC.MSRP.KJACommon
         #region Private Method
 
         /// <summary>
-        /// The body only returns true, so the message box path is never reached.
+        /// Reads RemotingServerPort, RemotingClientPort, RemotingProtocol and RemotingObjName from
+        /// appSettings; a port that is not a number is shown in a message box.
         /// </summary>
         private bool FunKJADataRemotingInfo(KJAToMSRPSdeDBConnectInfo pSdeConnInfo)
         {
             try
             {
+                m_ServerPort = Convert.ToInt32(ConfigurationManager.AppSettings["RemotingServerPort"]);
+                m_ClientPort = Convert.ToInt32(ConfigurationManager.AppSettings["RemotingClientPort"]);
+                m_Protocol = ConfigurationManager.AppSettings["RemotingProtocol"];
+                m_strRemotObjName = ConfigurationManager.AppSettings["RemotingObjName"];
                 return true;
             }
             catch (Exception pError)

@@ -2,12 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using IXVOTEC.MSRP.KJACommon;
+using IXVOTEC.MSRP.KJASystemInfo;
 using Xunit;
 
 namespace KJACommon.Tests
 {
     /// <summary>
-    /// Job 10: the event hub.
+    /// Job 10: the event hub; job 14: the remoting settings it is published with.
     /// </summary>
     public class EventHubTests
     {
@@ -49,5 +50,19 @@ namespace KJACommon.Tests
             Assert.Equal(new[] { "start 1.5 10", "start 2.5 10", "end S1", "end S2" }, pReceived);
             Assert.Equal(2, nFailingCalls);
         }
+
+        [Fact]
+        public void RemotingSettingsComeFromTheConfigurationFile()
+        {
+            KJAToMSRPSdeDBConnectInfo pConnInfo = new KJAToMSRPSdeDBConnectInfo();
+            KJARemotingInfo pInfo = new KJARemotingInfo(pConnInfo);
+
+            Assert.Equal(8086, pInfo.ProRemotingServerPort);
+            Assert.Equal(8087, pInfo.ProRemotingClientPort);
+            Assert.Equal("tcp", pInfo.ProRemotingProtocol);
+            Assert.Equal("KJAWaperClass", pInfo.ProRemotingObjName);
+            Assert.Same(pConnInfo, pInfo.ProSdeConnInfo);
+        }
     }
 }
+
