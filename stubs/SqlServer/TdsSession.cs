@@ -229,7 +229,9 @@ namespace SqlServerStandIn
                             : m_BaseDate.AddDays(BitConverter.ToInt32(pData, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(pData, 4) / 0.3)));
                         long nValue = 0;
                         for (int i = nLength - 1; i >= 0; i--) nValue = (nValue << 8) | pData[i];
-                        return nLength == 1 || nLength == 8 ? nValue : nLength == 2 ? (short)nValue : (long)(int)nValue;
+                        if (nLength == 2) nValue = (short)nValue;
+                        if (nLength == 4) nValue = (int)nValue;
+                        return nValue;
                     }
                 case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
                     {
