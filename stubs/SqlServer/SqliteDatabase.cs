@@ -29,6 +29,7 @@ namespace SqlServerStandIn
         private static readonly Regex m_TopRegex = new Regex(@"^\s*SELECT\s+TOP\s+(\d+)\s+([\s\S]*?)[\s;]*$", RegexOptions.IgnoreCase);
         private static readonly Regex m_IdentityRegex = new Regex(@"\bint(\s+NOT\s+NULL)?\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex m_GetDateRegex = new Regex(@"\bGetDate\s*\(\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex m_DateTimeColumnRegex = new Regex(@"\b(?!AS\b)(\w+)\s+datetime\b", RegexOptions.IgnoreCase);
         private static readonly Regex m_UnknownOwnerRegex = new Regex(@"unknown database (\w+)");
         private static readonly Regex m_DateTimeText = new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d(\.\d+)?$");
         public const string DateTimeFormat = "yyyy-MM-dd HH:mm:ss.fff";
@@ -70,6 +71,9 @@ namespace SqlServerStandIn
         private static string Rewrite(string strSql)
         {
             strSql = m_GetDateRegex.Replace(strSql, "strftime('%Y-%m-%d %H:%M:%f','now','localtime')");
+            // SQL Server's datetime holds 1753-01-01 to 9999-12-31 23:59:59.997 and refuses an
+            // INSERT or UPDATE that would put any other value into a datetime column.
+            strSql = m_DateTimeColumnRegex.Replace(strSql, "$1 datetime CHECK ($1 IS NULL OR $1 BETWEEN '1753-01-01' AND '9999-12-31 23:59:59.997')");
             strSql = m_IdentityRegex.Replace(strSql, "INTEGER$1 PRIMARY KEY AUTOINCREMENT");
             Match pTop = m_TopRegex.Match(strSql);
             if (pTop.Success)

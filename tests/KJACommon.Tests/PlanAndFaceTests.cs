@@ -72,6 +72,27 @@ namespace KJACommon.Tests
         }
 
         [Fact]
+        public void APlanOrChangeWithoutItsTimesIsRefusedAndTheFacesStillRead()
+        {
+            KJAUserCannonPlanning pNeverLoaded = new KJAUserCannonPlanning("F2", "U9");
+            KJAUserCannonPlanning pDated = new KJAUserCannonPlanning("F2", "U8");
+            pDated.ProPlanningCannonStartTime = m_Ten;
+            pDated.FunSaveUserCannonPlanningToDB();
+            KJAUserCannonPlanning pUndated = new KJAUserCannonPlanning("F1", "U7");
+            pUndated.ProPlanningEffectTimeInterv = 2;
+            pUndated.FunSaveUserCannonPlanningToDB();
+            pNeverLoaded.ProPlanningCannonStartTime = m_Ten.AddHours(3);
+            pNeverLoaded.FunModifyCannonPlanning();
+
+            KJAUserCannonPlanning pRead = new KJAUserCannonPlanning("F1");
+            Assert.Equal(-1, pRead.ProPlanningID);
+            Assert.False(pRead.FunIsThisPlanEffect(m_Ten));
+            KJAUserCannonPlanning pOther = new KJAUserCannonPlanning("F2");
+            Assert.Equal("U8", pOther.ProUserID);
+            Assert.Equal(m_Ten, pOther.ProPlanningCannonStartTime);
+        }
+
+        [Fact]
         public void FacesAreFoundByIdByNameAndIdAndBySensorCode()
         {
             WKFaceInfo pById = new WKFaceInfo("F1");
