@@ -149,22 +149,21 @@ namespace IXVOTEC.MSRP.KJACommon
         {
             try
             {
-                // Removes the face's unused plans first, so at most one unused plan per face
-                // exists after saving. Used plans are left in place.
-                FunDeleteCannonPlan();
-
                 SqlConnection DBConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
                 SqlCommand SqlCmd = DBConn.CreateCommand();
                 // The creation time comes from the server clock and is also kept in the object.
                 DateTime pCurrentTime = KJACommonFunDefine.FunGetServerCurrentDate();
                 m_PlanningCreateTime = pCurrentTime;
                 string strInsert;
-                strInsert = "INSERT INTO " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning);
-                // New plans are stored with IsUsed=0. The ID is not read back, so ProPlanningID
-                // keeps its previous value until the plan is loaded again.
+                // The face's unused plans are removed in the same transaction as the insert, so at
+                // most one unused plan per face exists after saving, and a refused insert keeps the
+                // old plan. Used plans are left in place.
+                strInsert = "SET XACT_ABORT ON; BEGIN TRANSACTION; DELETE FROM " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning) + " WHERE WKFaceCode=@WKFaceCode AND IsUsed=0; "
+                          + "INSERT INTO " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning);
+                // New plans are stored with IsUsed=0, and the new ID is read back into ProPlanningID.
                 strInsert += (" (UserID,WKFaceCode,CannonStartTime,PlaningEffectTime,IsUsed,PlanningCreateTime,WKFaceName)VALUES(@UserID,@WKFaceCode,'"
                             + m_CannonStartTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + m_PlanningEffectTime.ToString()
-                            + ",0,'" + pCurrentTime.ToString("yyyy-MM-dd HH:mm:ss") + "',@WKFaceName)");
+                            + ",0,'" + pCurrentTime.ToString("yyyy-MM-dd HH:mm:ss") + "',@WKFaceName); SELECT CAST(SCOPE_IDENTITY() AS int); COMMIT TRANSACTION");
                 SqlCmd.Parameters.AddWithValue("@UserID", m_UserID ?? "");
                 SqlCmd.Parameters.AddWithValue("@WKFaceCode", m_strRelationWKFaceCode ?? "");
                 SqlCmd.Parameters.AddWithValue("@WKFaceName", FunGetWKFaceName(m_strRelationWKFaceCode));
@@ -172,12 +171,14 @@ namespace IXVOTEC.MSRP.KJACommon
                 {
                 SqlCmd.CommandText = strInsert;
                 DBConn.Open();
-                SqlCmd.ExecuteNonQuery();
+                m_PlanningID = (int)SqlCmd.ExecuteScalar();
                 DBConn.Close();
                 }
             }
             catch
             {
+                // A failed save is passed on to the caller.
+                throw;
             }
         }
 
@@ -193,11 +194,11 @@ namespace IXVOTEC.MSRP.KJACommon
                 DateTime pCurrentTime = KJACommonFunDefine.FunGetServerCurrentDate();
                 string strInsert;
                 strInsert = "UPDATE " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning);
-                // Every row with this face code is rewritten, including used ones, and IsUsed is
-                // reset to 0.
+                // Only this plan's row is rewritten, and IsUsed is reset to 0.
                 strInsert += " SET UserID=@UserID,WKFaceCode=@WKFaceCode,CannonStartTime='" + m_CannonStartTime.ToString("yyyy-MM-dd HH:mm:ss")
                            + "',PlaningEffectTime=" + m_PlanningEffectTime.ToString() + ",IsUsed=0,PlanningCreateTime='" + m_PlanningCreateTime.ToString("yyyy-MM-dd HH:mm:ss") 
-                           + "',WKFaceName=@WKFaceName WHERE WKFaceCode=@WKFaceCode";
+                           + "',WKFaceName=@WKFaceName WHERE RID=@RID";
+                SqlCmd.Parameters.AddWithValue("@RID", m_PlanningID);
                 SqlCmd.Parameters.AddWithValue("@UserID", m_UserID ?? "");
                 SqlCmd.Parameters.AddWithValue("@WKFaceCode", m_strRelationWKFaceCode ?? "");
                 SqlCmd.Parameters.AddWithValue("@WKFaceName", ProWKFaceName);

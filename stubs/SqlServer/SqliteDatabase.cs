@@ -29,6 +29,8 @@ namespace SqlServerStandIn
         private static readonly Regex m_TopRegex = new Regex(@"^\s*SELECT\s+TOP\s+(\d+)\s+([\s\S]*?)[\s;]*$", RegexOptions.IgnoreCase);
         private static readonly Regex m_IdentityRegex = new Regex(@"\bint(\s+NOT\s+NULL)?\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex m_GetDateRegex = new Regex(@"\bGetDate\s*\(\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex m_ScopeIdentityRegex = new Regex(@"\bSCOPE_IDENTITY\s*\(\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex m_XactAbortRegex = new Regex(@"\bSET\s+XACT_ABORT\s+ON\s*;", RegexOptions.IgnoreCase);
         private static readonly Regex m_DateTimeColumnRegex = new Regex(@"\b(?!AS\b)(\w+)\s+datetime\b", RegexOptions.IgnoreCase);
         private static readonly Regex m_UnknownOwnerRegex = new Regex(@"unknown database (\w+)");
         private static readonly Regex m_DateTimeText = new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d(\.\d+)?$");
@@ -58,6 +60,16 @@ namespace SqlServerStandIn
                     }
                     catch (SqliteException pError)
                     {
+                        // As SQL Server does under XACT_ABORT ON, an error rolls back the batch's
+                        // open transaction; with none open, SQLite refuses the ROLLBACK.
+                        try
+                        {
+                            using (SqliteCommand pRollback = new SqliteCommand("ROLLBACK", m_Connection))
+                                pRollback.ExecuteNonQuery();
+                        }
+                        catch (SqliteException)
+                        {
+                        }
                         Match pOwner = m_UnknownOwnerRegex.Match(pError.Message);
                         if (!pOwner.Success)
                             throw;
@@ -71,6 +83,8 @@ namespace SqlServerStandIn
         private static string Rewrite(string strSql)
         {
             strSql = m_GetDateRegex.Replace(strSql, "strftime('%Y-%m-%d %H:%M:%f','now','localtime')");
+            strSql = m_ScopeIdentityRegex.Replace(strSql, "last_insert_rowid()");
+            strSql = m_XactAbortRegex.Replace(strSql, "");
             // SQL Server's datetime holds 1753-01-01 to 9999-12-31 23:59:59.997 and refuses an
             // INSERT or UPDATE that would put any other value into a datetime column.
             strSql = m_DateTimeColumnRegex.Replace(strSql, "$1 datetime CHECK ($1 IS NULL OR $1 BETWEEN '1753-01-01' AND '9999-12-31 23:59:59.997')");

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using IXVOTEC.MSRP.KJACommon;
 using Xunit;
 
@@ -30,12 +31,13 @@ namespace KJACommon.Tests
             pNew.ProPlanningCannonStartTime = m_Ten;
             pNew.ProPlanningEffectTimeInterv = 2;
             pNew.FunSaveUserCannonPlanningToDB();
+            Assert.True(pNew.FunIsThisPlanEffect(m_Ten));
             KJAUserCannonPlanning pOther = new KJAUserCannonPlanning("F2", "U8");
             pOther.ProPlanningCannonStartTime = m_Ten;
             pOther.FunSaveUserCannonPlanningToDB();
 
             KJAUserCannonPlanning pRead = new KJAUserCannonPlanning("F1");
-            Assert.NotEqual(-1, pRead.ProPlanningID);
+            Assert.Equal(pNew.ProPlanningID, pRead.ProPlanningID);
             Assert.Equal("U7", pRead.ProUserID);
             Assert.Equal("1201工作面", pRead.ProWKFaceName);
             Assert.Equal("1201工作面", TestDatabase.Scalar("SELECT WKFaceName FROM dbo.CannonPlanning WHERE WKFaceCode='F1'"));
@@ -52,9 +54,19 @@ namespace KJACommon.Tests
             Assert.Equal(-1, new KJAUserCannonPlanning("F1").ProPlanningID);
             Assert.NotEqual(-1, new KJAUserCannonPlanning("F2").ProPlanningID);
 
+            // The face's next plan is changed and set used by the object that saved it, and the
+            // used plan keeps its own values.
+            pNew.ProPlanningCannonStartTime = m_Ten.AddDays(1);
+            pNew.FunSaveUserCannonPlanningToDB();
+            pNew.ProPlanningEffectTimeInterv = 4;
+            pNew.FunModifyCannonPlanning();
+            pNew.FunSetThisPlanUsed();
+            Assert.Equal(-1, new KJAUserCannonPlanning("F1").ProPlanningID);
+            Assert.Equal(1, Convert.ToInt32(TestDatabase.Scalar("SELECT Count(*) FROM dbo.CannonPlanning WHERE WKFaceCode='F1' AND PlaningEffectTime=3")));
+
             new KJAUserCannonPlanning("F2").FunDeleteCannonPlan();
             Assert.Equal(-1, new KJAUserCannonPlanning("F2").ProPlanningID);
-            Assert.Equal(1, Convert.ToInt32(TestDatabase.Scalar("SELECT Count(*) FROM dbo.CannonPlanning")));
+            Assert.Equal(2, Convert.ToInt32(TestDatabase.Scalar("SELECT Count(*) FROM dbo.CannonPlanning")));
         }
 
         [Fact]
@@ -72,21 +84,24 @@ namespace KJACommon.Tests
         }
 
         [Fact]
-        public void APlanOrChangeWithoutItsTimesIsRefusedAndTheFacesStillRead()
+        public void APlanOrChangeWithoutItsTimesIsRefusedAndTheFacesKeepTheirPlans()
         {
             KJAUserCannonPlanning pNeverLoaded = new KJAUserCannonPlanning("F2", "U9");
+            KJAUserCannonPlanning pUndated = new KJAUserCannonPlanning("F1", "U9");
             KJAUserCannonPlanning pDated = new KJAUserCannonPlanning("F2", "U8");
             pDated.ProPlanningCannonStartTime = m_Ten;
             pDated.FunSaveUserCannonPlanningToDB();
-            KJAUserCannonPlanning pUndated = new KJAUserCannonPlanning("F1", "U7");
+            KJAUserCannonPlanning pKept = new KJAUserCannonPlanning("F1", "U7");
+            pKept.ProPlanningCannonStartTime = m_Ten;
+            pKept.FunSaveUserCannonPlanningToDB();
             pUndated.ProPlanningEffectTimeInterv = 2;
-            pUndated.FunSaveUserCannonPlanningToDB();
+            Assert.Throws<SqlException>(() => pUndated.FunSaveUserCannonPlanningToDB());
             pNeverLoaded.ProPlanningCannonStartTime = m_Ten.AddHours(3);
             pNeverLoaded.FunModifyCannonPlanning();
 
             KJAUserCannonPlanning pRead = new KJAUserCannonPlanning("F1");
-            Assert.Equal(-1, pRead.ProPlanningID);
-            Assert.False(pRead.FunIsThisPlanEffect(m_Ten));
+            Assert.Equal("U7", pRead.ProUserID);
+            Assert.True(pRead.FunIsThisPlanEffect(m_Ten));
             KJAUserCannonPlanning pOther = new KJAUserCannonPlanning("F2");
             Assert.Equal("U8", pOther.ProUserID);
             Assert.Equal(m_Ten, pOther.ProPlanningCannonStartTime);
