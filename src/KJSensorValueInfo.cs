@@ -413,15 +413,16 @@ namespace IXVOTEC.MSRP.KJACommon
         }
 
         /// <summary>
-        /// Fills the shared static cache on first use, or when it is empty, and makes a fresh
-        /// settings object for codes it lacks.
+        /// Fills the shared static cache on first use, when it is empty, or when it holds another
+        /// mine or group, and makes a fresh settings object for codes it lacks.
         /// </summary>
         public KJASensorSettingInfo FunGetSensorDetailInfo(string strSensorCode)
         {
             try
             {
                 KJASensorSettingInfo tempSetting;
-                if (m_SensorDetailInfoCol == null || m_SensorDetailInfoCol.Count < 1)
+                if (m_SensorDetailInfoCol == null || m_SensorDetailInfoCol.Count < 1
+                    || m_SensorDetailInfoCol.Values[0].ProMineCode != m_strMineCode.Trim() || m_SensorDetailInfoCol.Values[0].ProGroupCode != m_strGroupCode.Trim())
                     m_SensorDetailInfoCol = FunGetSensorIndexObjInfo(this.m_strMineCode, m_strGroupCode);
                 // The SortedList indexer throws for a missing key rather than returning null, so a
                 // missing code goes through the catch, which gives the same fresh object.
@@ -439,8 +440,8 @@ namespace IXVOTEC.MSRP.KJACommon
 
 
         /// <summary>
-        /// Static cache shared by all instances whatever their mine or group; it is filled once
-        /// from whichever mine and group asks first.
+        /// Static cache shared by all instances; it holds the settings of the mine and group that
+        /// asked last.
         /// </summary>
         public static System.Collections.Generic.SortedList<string, KJASensorSettingInfo> m_SensorDetailInfoCol = new System.Collections.Generic.SortedList<string, KJASensorSettingInfo>();
 

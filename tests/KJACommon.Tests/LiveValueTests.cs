@@ -103,6 +103,14 @@ namespace KJACommon.Tests
             Assert.Equal(8f, pWind.ProUpAlarm);
             Assert.Same(pWind, pInfo.FunGetSensorDetailInfo("S2"));
             Assert.Equal("S9", pInfo.FunGetSensorDetailInfo("S9").ProSensorCode);
+
+            // Another group's sensor with the same code gets its own group's settings.
+            TestDatabase.Execute("DROP TABLE IF EXISTS dbo.SensorPhysicalCoding_M001_G02;"
+                + "CREATE TABLE dbo.SensorPhysicalCoding_M001_G02 (SensorCode nvarchar(20), Address nvarchar(20), SensorType int, Downddz float,"
+                + " DownAlarm float, DownAlarmNo float, Downdfz float, MaxMeasure int, SensorUnit nvarchar(20), UpAlarm float, UpAlarmNo float, Upddz float, Updfz float);"
+                + "INSERT INTO dbo.SensorPhysicalCoding_M001_G02 VALUES ('S2', '009', 2, 0, 0, 0, 0, 30, 'm/s', 12, 11, 14, 13)");
+            Assert.Equal(12f, new KJSensorValueInfo("S2", "M001", "G02", m_Setting).FunGetSensorDetailInfo("S2").ProUpAlarm);
+            Assert.Equal(8f, pInfo.FunGetSensorDetailInfo("S2").ProUpAlarm);
         }
     }
 }
