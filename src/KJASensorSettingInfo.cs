@@ -195,7 +195,7 @@ namespace IXVOTEC.MSRP.KJACommon
 
         /// <summary>
         /// Loads the mine and group definition table from the database on every construction and
-        /// falls back to defaults when that load returns null.
+        /// falls back to defaults when that load returns null or holds no row for the sensor.
         /// </summary>
         public KJASensorSettingInfo(string strSensorCode, string strGroupCode, string strMineCode)
         {
@@ -209,8 +209,8 @@ namespace IXVOTEC.MSRP.KJACommon
             m_SensorTypeTable = KJACommonFunDefine.FunGetSensorTypeTable();
             if (m_SensorDefineTable != null)
             {
-                // When the table loads but has no row for this sensor, nothing is set and the
-                // fields keep their type defaults rather than FunDefaultSetting values.
+                // When the table loads but has no row for this sensor, FunDefaultSetting values
+                // are used.
                 FunSetSensorProByTable(m_SensorDefineTable, m_strSensorCode);
             }
             else
@@ -249,7 +249,11 @@ namespace IXVOTEC.MSRP.KJACommon
                 // The code is quoted straight into the filter, so a code containing a quote throws
                 // and the catch leaves every field unchanged.
                 DataRow[] FindRows = SensorDefineTable.Select("SensorCode='" + strSensorCode + "'");
-                if (FindRows.Length < 1) return;
+                if (FindRows.Length < 1)
+                {
+                    FunDefaultSetting();
+                    return;
+                }
                 DataRow m_Row = FindRows[0];
                 m_strSensorAdress = m_Row["Address"].ToString();
 
@@ -264,8 +268,7 @@ namespace IXVOTEC.MSRP.KJACommon
                 m_DownAlarm = Convert.ToSingle(m_Row["DownAlarm"].ToString());
                 m_DownAlarmNo = Convert.ToSingle(m_Row["DownAlarmNo"].ToString());
                 m_Downdfz = Convert.ToSingle(m_Row["Downdfz"].ToString());
-                // Range is parsed as Int16, so a value above 32767 throws and stops the copy here.
-                m_MaxMeasure = Convert.ToInt16(m_Row["MaxMeasure"].ToString());
+                m_MaxMeasure = Convert.ToInt32(m_Row["MaxMeasure"].ToString());
                 m_SensorUnit = m_Row["SensorUnit"].ToString().Trim();
                 m_UpAlarm = Convert.ToSingle(m_Row["UpAlarm"].ToString());
                 m_UpAlarmNo = Convert.ToSingle(m_Row["UpAlarmNo"].ToString());

@@ -53,11 +53,11 @@ namespace KJACommon.Tests
         }
 
         [Fact]
-        public void AnUnknownCodeKeepsTypeDefaultsAndNoTableGivesTheDefaultSetting()
+        public void AnUnknownCodeOrNoTableGivesTheDefaultSetting()
         {
             KJASensorSettingInfo pUnknown = new KJASensorSettingInfo("S9", "G01", "M001");
-            Assert.Null(pUnknown.ProSensorAddress);
-            Assert.Equal(0, pUnknown.ProMaxMeasure);
+            Assert.Equal("", pUnknown.ProSensorAddress);
+            Assert.Equal(10, pUnknown.ProMaxMeasure);
 
             KJASensorSettingInfo pNoTable = new KJASensorSettingInfo("S1", "G09", "M001");
             Assert.Equal(10, pNoTable.ProMaxMeasure);
