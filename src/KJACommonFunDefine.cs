@@ -269,11 +269,13 @@ namespace IXVOTEC.MSRP.KJACommon
                 {
                     File.Delete(FileName);
                 }
-                FileStream fs = File.Create(FileName);
+                using (FileStream fs = File.Create(FileName))
+                {
                 BinaryWriter bw = new BinaryWriter(fs);
                 bw.Write(FileContents);
                 bw.Close();
                 fs.Close();
+                }
                 return true;
             }
             catch (Exception)

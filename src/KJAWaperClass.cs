@@ -23,13 +23,16 @@ namespace IXVOTEC.MSRP.KJACommon
 
         public void FunReleaseKJAData(Hashtable RemotingTable)
         {
-            if (On_KJASensorValueDataReceived != null)
+            // The event is read once, so a subscriber leaving on another thread cannot empty it
+            // between the check and the read of its invocation list.
+            BroadCastEventHandler pHandlers = On_KJASensorValueDataReceived;
+            if (pHandlers != null)
             {
                 BroadCastEventHandler MyDelegate = null;
 
                 // A snapshot of the invocation list lets failing subscribers be removed during the
                 // loop.
-                Delegate[] TempActions = On_KJASensorValueDataReceived.GetInvocationList();
+                Delegate[] TempActions = pHandlers.GetInvocationList();
                 foreach (Delegate Action in TempActions)
                 {
                     try

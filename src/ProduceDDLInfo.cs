@@ -26,17 +26,17 @@ namespace IXVOTEC.MSRP.KJACommon
         }
 
         /// <summary>
-        /// A duplicate field name makes the Hashtable Add throw after it has already been added to
-        /// the name list, so that name ends up listed twice.
+        /// A duplicate field name makes the Hashtable Add throw before the name is listed, so the
+        /// call returns false and the field stays listed once.
         /// </summary>
         public bool AddField(string strFieldName, string strFieldType, int FieldLenth, bool IsKey, bool IsNull, bool IsID)
         {
             try
             {
-                m_FieldNameCol.Add(strFieldName);
                 m_FieldTypeTable.Add(strFieldName, strFieldType);
                 m_FieldLenthTable.Add(strFieldName, FieldLenth);
                 m_TableNullInfo.Add(strFieldName, IsNull);
+                m_FieldNameCol.Add(strFieldName);
 
                 if (IsKey)
                 {
