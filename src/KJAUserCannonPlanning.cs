@@ -22,8 +22,8 @@ namespace IXVOTEC.MSRP.KJACommon
         protected DateTime m_CannonStartTime;
         protected int m_PlanningEffectTime = 0;
         /// <summary>
-        /// -1 means no plan was loaded. FunIsThisPlanEffect and FunSetThisPlanUsed depend on this
-        /// value.
+        /// -1 means no plan was loaded or saved. FunIsThisPlanEffect and FunSetThisPlanUsed depend
+        /// on this value.
         /// </summary>
         protected int m_PlanningID = -1;
         protected DateTime m_PlanningCreateTime;
@@ -314,8 +314,8 @@ namespace IXVOTEC.MSRP.KJACommon
             {
                 SqlConnection DBConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
                 SqlCommand SqlCmd = DBConn.CreateCommand();
-                // Targets the RID loaded at construction. With m_PlanningID at -1 no row matches,
-                // and errors are ignored.
+                // Targets the RID loaded at construction or read back on save. With m_PlanningID at
+                // -1 no row matches, and errors are ignored.
                 string strUpdate = "UPDATE " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning) + " SET IsUsed=1 WHERE RID=" + ProPlanningID.ToString();
                 using (DBConn)
                 {
