@@ -14,7 +14,7 @@ namespace IXVOTEC.MSRP.KJACommon
         private string m_strTableShortName;
         private ArrayList m_FieldNameCol = new ArrayList(0);
         private Hashtable m_FieldTypeTable = new Hashtable();
-        private Hashtable m_FieldLenthTable = new Hashtable();
+        private Hashtable m_FieldLengthTable = new Hashtable();
         private Hashtable m_TableNullInfo = new Hashtable();
 
         private string m_IDFieldName = "";
@@ -34,7 +34,7 @@ namespace IXVOTEC.MSRP.KJACommon
             try
             {
                 m_FieldTypeTable.Add(strFieldName, strFieldType);
-                m_FieldLenthTable.Add(strFieldName, FieldLenth);
+                m_FieldLengthTable.Add(strFieldName, FieldLenth);
                 m_TableNullInfo.Add(strFieldName, IsNull);
                 m_FieldNameCol.Add(strFieldName);
 
@@ -68,12 +68,12 @@ namespace IXVOTEC.MSRP.KJACommon
                 strFieldName = m_FieldNameCol[i].ToString();
                 strFieldType = m_FieldTypeTable[strFieldName].ToString();
                 // A length of -1 means the type is written without a size.
-                nFieldLen = (int)m_FieldLenthTable[strFieldName];
+                nFieldLen = (int)m_FieldLengthTable[strFieldName];
 
                 string strTemp;
 
                 //weather  this Field Is Null or NOT NULL
-                string strIsNull = (((bool)m_TableNullInfo[strFieldName] == true) ? "NULL" : "NOT NULL");
+                string strIsNull = (((bool)m_TableNullInfo[strFieldName]) ? "NULL" : "NOT NULL");
 
                 //this feild Name And Type
                 strTemp = strFieldName + " " + strFieldType;
@@ -109,7 +109,7 @@ namespace IXVOTEC.MSRP.KJACommon
             strTotTable = "CREATE TABLE " + MSRPKJAConnInfo.DBOwner + "." + m_strTableShortName + " (" + strTotTable + ")";
 
             // An empty string means the table already exists, so callers must skip executing it.
-            if (this.IsTableExsit(m_strTableShortName))
+            if (this.IsTableExist(m_strTableShortName))
             {
                 strTotTable = "";
             }
@@ -153,7 +153,7 @@ namespace IXVOTEC.MSRP.KJACommon
         /// Existence is inferred from whether a SELECT on the table succeeds, so any failure,
         /// including a connection error, counts as not existing.
         /// </summary>
-        private bool IsTableExsit(string strTableName)
+        private bool IsTableExist(string strTableName)
         {
             try
             {
