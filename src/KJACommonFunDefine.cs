@@ -81,9 +81,9 @@ namespace IXVOTEC.MSRP.KJACommon
                     DBConn.Open();
                     SqlDataAdapter adp = new SqlDataAdapter(strSelect, DBConn);
                     adp.Fill(ds, "SensorTypeTable");
-                    DataTable SensorType_DAta = ds.Tables["SensorTypeTable"];
+                    DataTable SensorTypeTable = ds.Tables["SensorTypeTable"];
                     DBConn.Close();
-                    return SensorType_DAta;
+                    return SensorTypeTable;
                 }
             }
             catch

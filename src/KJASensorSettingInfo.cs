@@ -346,24 +346,24 @@ namespace IXVOTEC.MSRP.KJACommon
         {
             try
             {
-                SqlConnection MSRPSelectSensorCodePageSizeConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
-                SqlDataAdapter MSRPSelectSensorCodePageSizeAdapter;
-                DataSet MSRPSelectSensorCodePageSizeDataset = new DataSet();
-                DataTable MSRPSelectSensorCodePageSizeTable;
+                SqlConnection pDBConnection = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
+                SqlDataAdapter pDBAdapter;
+                DataSet pDataSet = new DataSet();
+                DataTable pSensorDefineTable;
                 string strSQL;
 
                 strSQL = "SELECT * FROM " + KJAZipClassName.GetFullTableName(EnumTableName.EnumSensorInfo, strMineCode, strGroupCode) + " AS A," + KJAZipClassName.GetFullTableName(EnumTableName.EnumSensorType) + " AS B  WHERE A.SensorType=B.SensorType";
-                using (MSRPSelectSensorCodePageSizeConn)
+                using (pDBConnection)
                 {
-                    MSRPSelectSensorCodePageSizeConn.Open();
-                    MSRPSelectSensorCodePageSizeAdapter = new SqlDataAdapter(strSQL, MSRPSelectSensorCodePageSizeConn);
-                    MSRPSelectSensorCodePageSizeAdapter.Fill(MSRPSelectSensorCodePageSizeDataset, "SensorDefine");
-                    MSRPSelectSensorCodePageSizeTable = MSRPSelectSensorCodePageSizeDataset.Tables["SensorDefine"];
+                    pDBConnection.Open();
+                    pDBAdapter = new SqlDataAdapter(strSQL, pDBConnection);
+                    pDBAdapter.Fill(pDataSet, "SensorDefine");
+                    pSensorDefineTable = pDataSet.Tables["SensorDefine"];
                     // The using block already closes the connection; this Close only makes the
                     // order explicit.
-                    MSRPSelectSensorCodePageSizeConn.Close();
+                    pDBConnection.Close();
                 }
-                return (MSRPSelectSensorCodePageSizeTable);
+                return pSensorDefineTable;
             }
             catch
             {

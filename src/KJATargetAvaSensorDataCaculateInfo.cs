@@ -44,15 +44,15 @@ namespace IXVOTEC.MSRP.KJACommon
             try
             {
                 IKJAPoint pPointInfo;
-                Double pTemp = 0.0f;
+                Double pSumValue = 0.0f;
                 for (int i = 0; i < DataCol.Count; i++)
                 {
                     pPointInfo = (IKJAPoint)DataCol.GetByIndex(i);
-                    pTemp = pPointInfo.ProSensorValue + pTemp;
+                    pSumValue = pPointInfo.ProSensorValue + pSumValue;
                 }
                 // The caller never flushes fewer than two points, but a direct call with an empty
                 // list throws, and the catch then resets the average to 0.
-                m_AvgValue = pTemp / DataCol.Count;
+                m_AvgValue = pSumValue / DataCol.Count;
                 m_AvgRecTime = ((IKJAPoint)DataCol.GetByIndex(0)).ProDataTimeValue;
                 // Example: a first point at 10:03:27 gives a record time of 10:03:00.
                 m_AvgRecTime = m_AvgRecTime.AddSeconds(-1 * m_AvgRecTime.Second);

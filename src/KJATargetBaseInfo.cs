@@ -94,7 +94,7 @@ namespace IXVOTEC.MSRP.KJACommon
             m_IsNeedSave = false;
 
 
-            IKJAPoint pTempPoint;
+            IKJAPoint pLastPoint;
 
             DateTime pStartTime;
             DateTime pRecTime;
@@ -109,10 +109,10 @@ namespace IXVOTEC.MSRP.KJACommon
             //排除乱序点
             if (m_DataCol.Count > 0)
             {
-                pTempPoint = (IKJAPoint)(m_DataCol.GetByIndex(m_DataCol.Count - 1));
+                pLastPoint = (IKJAPoint)(m_DataCol.GetByIndex(m_DataCol.Count - 1));
                 // SortedList keys are times, so an equal time would throw on Add; equal or older
                 // readings are dropped instead.
-                if (pTempPoint.ProDataTimeValue >= RecTime)
+                if (pLastPoint.ProDataTimeValue >= RecTime)
                 {
                     return;
                 }

@@ -25,9 +25,9 @@ namespace IXVOTEC.MSRP.KJACommon
             m_IsNeedSave = false;
 
 
-            IKJAPoint pTempPoint;
+            IKJAPoint pLastPoint;
 
-            DateTime pStartTime, pRecTime, pTempTime1, pTempTime2;
+            DateTime pStartTime, pRecTime, pEndTime, pStartMinute;
 
             //数据采集完毕
             if (m_DataStoreTimeInterv <= 0)
@@ -38,8 +38,8 @@ namespace IXVOTEC.MSRP.KJACommon
             //排除乱序点
             if (m_DataCol.Count > 0)
             {
-                pTempPoint = (IKJAPoint)(m_DataCol.GetByIndex(m_DataCol.Count - 1));
-                if (pTempPoint.ProDataTimeValue >= RecTime)
+                pLastPoint = (IKJAPoint)(m_DataCol.GetByIndex(m_DataCol.Count - 1));
+                if (pLastPoint.ProDataTimeValue >= RecTime)
                 {
                     return;
                 }
@@ -60,11 +60,11 @@ namespace IXVOTEC.MSRP.KJACommon
 
                 // Drops only the seconds field, so milliseconds stay. Example: start 10:03:27 with
                 // interval 300 gives a boundary of 10:08:00.
-                pTempTime2 = pStartTime.AddSeconds(-1 * pStartTime.Second);
-                pTempTime1 = pTempTime2.AddSeconds(m_DataStoreTimeInterv);
+                pStartMinute = pStartTime.AddSeconds(-1 * pStartTime.Second);
+                pEndTime = pStartMinute.AddSeconds(m_DataStoreTimeInterv);
 
                 // Unlike the base class, a reading exactly on the boundary also closes the window.
-                if (pRecTime >= pTempTime1)
+                if (pRecTime >= pEndTime)
                 {
                     m_IsNeedSave = true;
                     FunSendData(m_DataCol);

@@ -474,26 +474,26 @@ namespace IXVOTEC.MSRP.KJACommon
         {
             try
             {
-                SqlConnection MSRPSelectSensorCodePageSizeConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
-                SqlDataAdapter MSRPSelectSensorCodePageSizeAdapter;
-                DataSet MSRPSelectSensorCodePageSizeDataset = new DataSet();
-                DataTable MSRPSelectSensorCodePageSizeTable;
+                SqlConnection pDBConnection = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
+                SqlDataAdapter pDBAdapter;
+                DataSet pDataSet = new DataSet();
+                DataTable pRealDataTable;
                 string strSQL;
                 strSQL = "SELECT * FROM " + KJAZipClassName.GetFullTableName(EnumTableName.KJAREALDATA, strMineCode, strGroupCode);
-                using (MSRPSelectSensorCodePageSizeConn)
+                using (pDBConnection)
                 {
-                    MSRPSelectSensorCodePageSizeConn.Open();
-                    MSRPSelectSensorCodePageSizeAdapter = new SqlDataAdapter(strSQL, MSRPSelectSensorCodePageSizeConn);
-                    MSRPSelectSensorCodePageSizeAdapter.Fill(MSRPSelectSensorCodePageSizeDataset, "KJARealDataTable");
-                    MSRPSelectSensorCodePageSizeTable = MSRPSelectSensorCodePageSizeDataset.Tables["KJARealDataTable"];
-                    MSRPSelectSensorCodePageSizeConn.Close();
+                    pDBConnection.Open();
+                    pDBAdapter = new SqlDataAdapter(strSQL, pDBConnection);
+                    pDBAdapter.Fill(pDataSet, "KJARealDataTable");
+                    pRealDataTable = pDataSet.Tables["KJARealDataTable"];
+                    pDBConnection.Close();
                 }
                 System.Collections.Hashtable m_KJCol = new System.Collections.Hashtable();
-                for (int i = 0; i < MSRPSelectSensorCodePageSizeTable.Rows.Count; i++)
+                for (int i = 0; i < pRealDataTable.Rows.Count; i++)
                 {
                     try
                     {
-                        DataRow KJRealDataRow = MSRPSelectSensorCodePageSizeTable.Rows[i];
+                        DataRow KJRealDataRow = pRealDataTable.Rows[i];
                         string strTempSensorCode = KJRealDataRow["SensorCode"].ToString();
                         KJSensorValueInfo tempObj = new KJSensorValueInfo(strTempSensorCode, strMineCode, strGroupCode, pSysParaInfo);
                         tempObj.RecTimeValue = KJRealDataRow["RecTime"].ToString();
