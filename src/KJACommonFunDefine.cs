@@ -172,15 +172,12 @@ namespace IXVOTEC.MSRP.KJACommon
         /// <returns></returns>
         public static byte[] FunConvertObjTobytes(Object SettingObj)
         {
-            byte[] ObjByte;
-
             MemoryStream pStream = new MemoryStream();
             BinaryFormatter bf = new BinaryFormatter();
             // The object's type must be marked serializable, or BinaryFormatter throws. Exceptions
             // from this method reach the caller.
             bf.Serialize(pStream, SettingObj);
-            ObjByte = pStream.ToArray();
-            return ObjByte;
+            return pStream.ToArray();
         }
 
         /// <summary>
@@ -189,12 +186,9 @@ namespace IXVOTEC.MSRP.KJACommon
         /// </summary>
         public static object FunConvertBytesToObj(byte[] ObjBytes)
         {
-            object pRecordSet;
-
             MemoryStream pReadStream = new MemoryStream(ObjBytes);
             BinaryFormatter bf = new BinaryFormatter();
-            pRecordSet = bf.Deserialize(pReadStream);
-            return pRecordSet;
+            return bf.Deserialize(pReadStream);
 
         }
         /// <summary>
@@ -271,10 +265,10 @@ namespace IXVOTEC.MSRP.KJACommon
                 }
                 using (FileStream fs = File.Create(FileName))
                 {
-                BinaryWriter bw = new BinaryWriter(fs);
-                bw.Write(FileContents);
-                bw.Close();
-                fs.Close();
+                    BinaryWriter bw = new BinaryWriter(fs);
+                    bw.Write(FileContents);
+                    bw.Close();
+                    fs.Close();
                 }
                 return true;
             }
@@ -410,12 +404,9 @@ namespace IXVOTEC.MSRP.KJACommon
             SqlConnection DBConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
             SqlCommand SqlCmd = DBConn.CreateCommand();
             SqlDataReader pDataReader;
-            MemoryStream pImageReadStream;
-            BinaryFormatter pBinaryFromater = new BinaryFormatter();
             try
             {
                 string strSelect;
-                Image pImage;
                 byte[] pFileBytes;
                 strSelect = "SELECT ImgeContent FROM " + KJAZipClassName.GetFullTableName(EnumTableName.PicResource) + " WHERE ImgeID='" + ImgIndex.ToString() + "'";
                 // -1 means "no image" and returns null before any database access.
@@ -432,9 +423,7 @@ namespace IXVOTEC.MSRP.KJACommon
                     while (pDataReader.Read())
                     {
                         pFileBytes = (byte[])pDataReader["ImgeContent"];
-                        pImageReadStream = new MemoryStream(pFileBytes);
-                        pImage = FunGetImageFromByte(pFileBytes);
-                        return pImage;
+                        return FunGetImageFromByte(pFileBytes);
                     }
                     DBConn.Close();
                 }
@@ -457,12 +446,9 @@ namespace IXVOTEC.MSRP.KJACommon
             SqlConnection DBConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
             SqlCommand SqlCmd = DBConn.CreateCommand();
             SqlDataReader pDataReader;
-            MemoryStream pImageReadStream;
-            BinaryFormatter pBinaryFromater = new BinaryFormatter();
             try
             {
                 string strSelect;
-                Image pImage;
                 byte[] pFileBytes;
                 strSelect = "SELECT ImgeContent FROM " + KJAZipClassName.GetFullTableName(EnumTableName.PicResource) + " WHERE ImgeName=@ImgeName";
                 SqlCmd.Parameters.AddWithValue("@ImgeName", strName ?? "");
@@ -480,9 +466,7 @@ namespace IXVOTEC.MSRP.KJACommon
                     while (pDataReader.Read())
                     {
                         pFileBytes = (byte[])pDataReader["ImgeContent"];
-                        pImageReadStream = new MemoryStream(pFileBytes);
-                        pImage = FunGetImageFromByte(pFileBytes);
-                        return pImage;
+                        return FunGetImageFromByte(pFileBytes);
                     }
                     DBConn.Close();
                 }

@@ -119,16 +119,14 @@ namespace IXVOTEC.MSRP.KJACommon
             // it and should dispose it.
             get
             {
-                Pen m_DipPen = new Pen(m_LineColor, m_LineWidth);
-                return m_DipPen;
+                return new Pen(m_LineColor, m_LineWidth);
             }
             set
             {
                 // Only width and colour are kept from the assigned pen; its other settings are
                 // dropped.
-                Pen m_CurPen = value;
-                m_LineWidth = m_CurPen.Width;
-                m_LineColor = m_CurPen.Color;
+                m_LineWidth = value.Width;
+                m_LineColor = value.Color;
             }
         }
         [CategoryAttribute("曲线设置"), DisplayName("线宽")]

@@ -28,7 +28,7 @@ namespace IXVOTEC.MSRP.KJACommon
             }
         }
 
-        private Double m_AvgValue = 0.0f;
+        private Double m_AvgValue = 0.0;
         private DateTime m_AvgRecTime = System.Convert.ToDateTime("1999-1-1 11:11:11");
 
         public KJATargetAvaSensorDataCaculateInfo(int StoreTimeInterv, int ReNewTimeInter)
@@ -44,7 +44,7 @@ namespace IXVOTEC.MSRP.KJACommon
             try
             {
                 IKJAPoint pPointInfo;
-                Double pSumValue = 0.0f;
+                Double pSumValue = 0.0;
                 for (int i = 0; i < DataCol.Count; i++)
                 {
                     pPointInfo = (IKJAPoint)DataCol.GetByIndex(i);
@@ -61,7 +61,7 @@ namespace IXVOTEC.MSRP.KJACommon
             }
             catch
             {
-                m_AvgValue = 0.0f;
+                m_AvgValue = 0.0;
             }
         }
 

@@ -199,7 +199,6 @@ namespace IXVOTEC.MSRP.KJACommon
             set
             {
                 m_PeakRatio = value;
-                return;
             }
             get
             {
@@ -219,7 +218,6 @@ namespace IXVOTEC.MSRP.KJACommon
             set
             {
                 m_WidthRatio = value;
-                return;
             }
             get
             {
@@ -240,7 +238,6 @@ namespace IXVOTEC.MSRP.KJACommon
             set
             {
                 m_V30 = value;
-                return;
             }
             get
             {
@@ -260,7 +257,6 @@ namespace IXVOTEC.MSRP.KJACommon
             set
             {
                 m_V60 = value;
-                return;
             }
             get
             {
@@ -280,7 +276,6 @@ namespace IXVOTEC.MSRP.KJACommon
             set
             {
                 m_KV = value;
-                return;
             }
             get
             {
