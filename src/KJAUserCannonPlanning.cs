@@ -147,38 +147,31 @@ namespace IXVOTEC.MSRP.KJACommon
         /// </summary>
         public void FunSaveUserCannonPlanningToDB()
         {
-            try
+            // A failed save is passed on to the caller.
+            SqlConnection DBConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
+            SqlCommand SqlCmd = DBConn.CreateCommand();
+            // The creation time comes from the server clock and is also kept in the object.
+            DateTime pCurrentTime = KJACommonFunDefine.FunGetServerCurrentDate();
+            m_PlanningCreateTime = pCurrentTime;
+            string strInsert;
+            // The face's unused plans are removed in the same transaction as the insert, so at
+            // most one unused plan per face exists after saving, and a refused insert keeps the
+            // old plan. Used plans are left in place.
+            strInsert = "SET XACT_ABORT ON; BEGIN TRANSACTION; DELETE FROM " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning) + " WHERE WKFaceCode=@WKFaceCode AND IsUsed=0; "
+                      + "INSERT INTO " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning);
+            // New plans are stored with IsUsed=0, and the new ID is read back into ProPlanningID.
+            strInsert += (" (UserID,WKFaceCode,CannonStartTime,PlaningEffectTime,IsUsed,PlanningCreateTime,WKFaceName)VALUES(@UserID,@WKFaceCode,'"
+                        + m_CannonStartTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + m_PlanningEffectTime.ToString()
+                        + ",0,'" + pCurrentTime.ToString("yyyy-MM-dd HH:mm:ss") + "',@WKFaceName); SELECT CAST(SCOPE_IDENTITY() AS int); COMMIT TRANSACTION");
+            SqlCmd.Parameters.AddWithValue("@UserID", m_UserID ?? "");
+            SqlCmd.Parameters.AddWithValue("@WKFaceCode", m_strRelationWKFaceCode ?? "");
+            SqlCmd.Parameters.AddWithValue("@WKFaceName", FunGetWKFaceName(m_strRelationWKFaceCode));
+            using (DBConn)
             {
-                SqlConnection DBConn = new SqlConnection(MSRPKJAConnInfo.KJAConnString);
-                SqlCommand SqlCmd = DBConn.CreateCommand();
-                // The creation time comes from the server clock and is also kept in the object.
-                DateTime pCurrentTime = KJACommonFunDefine.FunGetServerCurrentDate();
-                m_PlanningCreateTime = pCurrentTime;
-                string strInsert;
-                // The face's unused plans are removed in the same transaction as the insert, so at
-                // most one unused plan per face exists after saving, and a refused insert keeps the
-                // old plan. Used plans are left in place.
-                strInsert = "SET XACT_ABORT ON; BEGIN TRANSACTION; DELETE FROM " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning) + " WHERE WKFaceCode=@WKFaceCode AND IsUsed=0; "
-                          + "INSERT INTO " + KJAZipClassName.GetFullTableName(EnumTableName.CannonPlanning);
-                // New plans are stored with IsUsed=0, and the new ID is read back into ProPlanningID.
-                strInsert += (" (UserID,WKFaceCode,CannonStartTime,PlaningEffectTime,IsUsed,PlanningCreateTime,WKFaceName)VALUES(@UserID,@WKFaceCode,'"
-                            + m_CannonStartTime.ToString("yyyy-MM-dd HH:mm:ss") + "'," + m_PlanningEffectTime.ToString()
-                            + ",0,'" + pCurrentTime.ToString("yyyy-MM-dd HH:mm:ss") + "',@WKFaceName); SELECT CAST(SCOPE_IDENTITY() AS int); COMMIT TRANSACTION");
-                SqlCmd.Parameters.AddWithValue("@UserID", m_UserID ?? "");
-                SqlCmd.Parameters.AddWithValue("@WKFaceCode", m_strRelationWKFaceCode ?? "");
-                SqlCmd.Parameters.AddWithValue("@WKFaceName", FunGetWKFaceName(m_strRelationWKFaceCode));
-                using (DBConn)
-                {
-                SqlCmd.CommandText = strInsert;
-                DBConn.Open();
-                m_PlanningID = (int)SqlCmd.ExecuteScalar();
-                DBConn.Close();
-                }
-            }
-            catch
-            {
-                // A failed save is passed on to the caller.
-                throw;
+            SqlCmd.CommandText = strInsert;
+            DBConn.Open();
+            m_PlanningID = (int)SqlCmd.ExecuteScalar();
+            DBConn.Close();
             }
         }
 
